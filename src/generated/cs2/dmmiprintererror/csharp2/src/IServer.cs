@@ -1,0 +1,7 @@
+namespace Ixvera.IFace.Dmmiprintererror
+{
+    public interface IServer
+    {
+        Ixvera.IFace.Dmmi.IErrorServer Get();
+    }
+}
