@@ -53,9 +53,9 @@ namespace Ixvera.IFace.Dmmiprintererror
             interfaceDependencies.Add("devicecontrol");
             ConnectionHandler ch = sInstance.ConnectImpl("DMMIPRINTERERROR", host, interfaceDependencies);
             ByteStream data = ch.Allocate(4 + 1 + 4);
-            IntMarshaller.Encode(data.Writer, (int)FunctionID.SERVER__CONNECT, ch);
-            ByteMarshaller.Encode(data.Writer, 0, ch);
             IntMarshaller.Encode(data.Writer, 0, ch);
+            ByteMarshaller.Encode(data.Writer, 0, ch);
+            IntMarshaller.Encode(data.Writer, (int)FunctionID.SERVER__CONNECT, ch);
             ByteStream received = ch.Send(data, true);
             Ixvera.IFace.Dmmiprintererror.IServer result = ServerMarshaller.Decode(received.Reader, ch, brokers);
             string serverClientVersion = StringMarshaller.Decode(received.Reader, ch);
