@@ -72,7 +72,7 @@ namespace Ixvera.IFace.Dmmiprintererror
             ByteStream received = mConnectionHandler.Send(data, true);
             Dus.Assert(received != null, "The connection was lost unexpectedly during method call but 'Server.Get' has a return value or out params!");
             // No out params
-            Ixvera.IFace.Dmmi.IErrorServer result = Ixvera.IFace.Dmmi.ErrorServerMarshaller.Decode(received.Reader, mConnectionHandler, (IInterfaceBrokers)mBrokers);
+            Ixvera.IFace.Dmmi.IErrorServer result = Ixvera.IFace.Dmmi.ErrorServerMarshaller.Decode(received.Reader, mConnectionHandler, mBrokers);
             mConnectionHandler.Free(received);
             GC.KeepAlive(this);
             return result;

@@ -64,7 +64,7 @@ namespace Ixvera.IFace.Dmmiprintererror
                         Int32 replySize = 0;
                         replySize += Ixvera.IFace.Dmmi.ErrorServerMarshaller.SizeOf(result);
                         toSend = ch.Allocate(replySize);
-                        Ixvera.IFace.Dmmi.ErrorServerMarshaller.Encode(toSend.Writer, result, ch, (Ixvera.IFace.Dmmi.IInterfaceBrokers)mBrokers);
+                        Ixvera.IFace.Dmmi.ErrorServerMarshaller.Encode(toSend.Writer, result, ch, mBrokers);
                         break;
                     }
                 default:
